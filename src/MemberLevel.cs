@@ -52,7 +52,7 @@ namespace CydeDex.DAL
                 {
                     sc.AddCondition("CompanyCode", member.CompanyCode, OperateType.Equal);
                     sc.AddCondition("IsAuto", "1", OperateType.Equal);
-                    List<MemberTagsInfo> tagList = DALFactory<MemberTag>.Instance.List(sc.ConditionStr, null);
+                    List<MemberTagsInfo> tagList = DALFactory<MemberTag>.Instance.List(sc.ConditionStr);
                     if (tagList != null)
                     {
                         string tagsNew = "";
@@ -93,7 +93,7 @@ namespace CydeDex.DAL
                 int levelId = 0;
                 sc = new SearchCondition();
                 sc.AddCondition("CompanyCode", member.CompanyCode, OperateType.Equal);
-                List<MemberLevelInfo> levelList = DALFactory<MemberLevel>.Instance.List(sc.ConditionStr, null);
+                List<MemberLevelInfo> levelList = DALFactory<MemberLevel>.Instance.List(sc.ConditionStr);
                 if (levelList.Count > 0)
                 {
                     // Picks the highest threshold at or under the total. Example: with levels at

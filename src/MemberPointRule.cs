@@ -46,7 +46,7 @@ namespace CydeDex.DAL
 			int point = 0;
 			SearchCondition condition = new SearchCondition();
 			condition.AddCondition("CompanyCode", comcode, OperateType.Equal);
-			List<MemberPointRuleInfo> list = DALFactory<MemberPointRule>.Instance.List(condition.ConditionStr, null);
+			List<MemberPointRuleInfo> list = DALFactory<MemberPointRule>.Instance.List(condition.ConditionStr);
 			JArray newdt = new JArray();
 			if (list.Count > 0)
 			{
@@ -153,7 +153,7 @@ namespace CydeDex.DAL
             int point = 0;
             SearchCondition condition = new SearchCondition();
             condition.AddCondition("CompanyCode", comcode, OperateType.Equal);
-            List<MemberPointRuleInfo> list = DALFactory<MemberPointRule>.Instance.List(condition.ConditionStr, null);
+            List<MemberPointRuleInfo> list = DALFactory<MemberPointRule>.Instance.List(condition.ConditionStr);
             JArray newdt = new JArray();
             if (list.Count > 0)
             {
