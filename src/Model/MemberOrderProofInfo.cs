@@ -1,0 +1,27 @@
+using System;
+
+namespace CydeDex.Model
+{
+    /// <summary>
+    /// 会员订单凭证 (Member_OrderProof)
+    /// </summary>
+    public class MemberOrderProofInfo : BaseModel
+    {
+        public int Id { get; set; }
+        public DateTime DateAdded { get; set; }
+        public string CompanyCode { get; set; }
+        public string OrderCode { get; set; }
+        public DateTime OrderDate { get; set; }
+        public int Source { get; set; }
+        public int MemberId { get; set; }
+        public string Details { get; set; }
+        public decimal OrderMoney { get; set; }
+        public string Phone { get; set; }
+        public string VipCardNum { get; set; }
+        public int UserIdAdded { get; set; }
+        public string UserNameAdded { get; set; }
+        public int ShopId { get; set; }
+        public string ShopName { get; set; }
+        public decimal DepositMoney { get; set; }
+    }
+}
