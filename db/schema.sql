@@ -618,7 +618,8 @@ CREATE TABLE dbo.WX_FansCard (
     Id INT IDENTITY(1,1) PRIMARY KEY,
     DateAdded DATETIME,
     CardId NVARCHAR(100),
-    UserCardCode NVARCHAR(100)
+    UserCardCode NVARCHAR(100),
+    OpenId NVARCHAR(100)
 );
 
 -- 群发消息历史 (MsgSend: MsgSendHistoryInfo)
@@ -901,3 +902,59 @@ SELECT o.Id, o.DateAdded, o.CompanyCode, o.Points, o.OrderCode, o.MemberId, o.De
     m.ShopId AS BranchId, m.ShopName AS BranchName
 FROM dbo.Member_ExchangeOrder o
 LEFT JOIN dbo.Member m ON m.Id = o.MemberId;
+
+-- 支付配置 (proc_Mem_GetPaySetting): a company's WeChat Pay settings
+CREATE TABLE dbo.WX_PaySetting (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    DateAdded DATETIME,
+    CompanyCode NVARCHAR(50),
+    AppId NVARCHAR(50),
+    AppSecret NVARCHAR(100),
+    MchId NVARCHAR(50),
+    [Key] NVARCHAR(100)
+);
+
+-- 卡券定义 (proc_Mem_GetCouponByMemberId, proc_Mem_GetCouponByOpenId): a company's WeChat card; amounts in hundredths,
+-- Type 1/3: UseLimit = JSON array of {Id} categories, Type 2: UseLimit = one category id; CardType = WeChat card_type
+CREATE TABLE dbo.WX_Card (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    DateAdded DATETIME,
+    CompanyCode NVARCHAR(50),
+    CardId NVARCHAR(100),
+    CardType NVARCHAR(50),
+    Type INT,
+    Title NVARCHAR(200),
+    LeastCost INT,
+    ReduceCost INT,
+    UseLimit NVARCHAR(MAX),
+    StartDate DATETIME,
+    EndDate DATETIME
+);
+
+-- 订单评价 (the report procedures proc_Mem_Report4MemData*_V2): a rating of one order, Score 1-5 stars
+CREATE TABLE dbo.Member_OrderEvaluation (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    DateAdded DATETIME,
+    CompanyCode NVARCHAR(50),
+    OrderCode NVARCHAR(50),
+    Score INT
+);
+
+-- 会员流失记录 (the report procedures proc_Mem_Report4MemData*_V2): a member lost on a channel at DateAdded,
+-- Channel 1 公众号 (unfollowed the official account), 2 企业微信 (removed the WeCom contact)
+CREATE TABLE dbo.Member_LostRecord (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    DateAdded DATETIME,
+    CompanyCode NVARCHAR(50),
+    MemberId INT,
+    Channel INT
+);
+
+-- 手机验证码 (proc_Mem_GetVerifyCode, Member.CheckVerifyCode): codes sent to a phone of a company
+CREATE TABLE dbo.Member_VerifyCode (
+    Id INT IDENTITY(1,1) PRIMARY KEY,
+    DateAdded DATETIME,
+    CompanyCode NVARCHAR(50),
+    Phone NVARCHAR(50),
+    Code NVARCHAR(20)
+);
