@@ -226,16 +226,15 @@ namespace CydeDex.Stubs
         private const RegexOptions CI = RegexOptions.IgnoreCase;
 
         /// <summary>
-        /// dbo. prefixes → none; "…)SELECT @@IDENTITY" → "…);SELECT last_insert_rowid()" (also SCOPE_IDENTITY());
-        /// GETDATE() → local time in the stored form; N'…' → '…'; a literal 'M/d/yyyy H:mm:ss' → the stored form.
+        /// dbo. prefixes → none; "…)SELECT @@IDENTITY" → "…);SELECT last_insert_rowid()";
+        /// GETDATE() → local time in the stored form; a literal 'M/d/yyyy H:mm:ss' → the stored form.
         /// </summary>
         public static string Translate(string sql)
         {
             sql = Regex.Replace(sql, @"\[?\bdbo\]?\.", "", CI);
             sql = Regex.Replace(sql, @"\)\s*SELECT\s+@@IDENTITY", ");SELECT @@IDENTITY", CI);
-            sql = Regex.Replace(sql, @"@@IDENTITY|\bSCOPE_IDENTITY\(\)", "last_insert_rowid()", CI);
+            sql = Regex.Replace(sql, "@@IDENTITY", "last_insert_rowid()", CI);
             sql = Regex.Replace(sql, @"\bGETDATE\(\)", "(strftime('%Y-%m-%d %H:%M:%f','now','localtime'))", CI);
-            sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
             return Regex.Replace(sql, @"'([^']*)'", m => "'" + (StoredDate(m.Groups[1].Value) ?? m.Groups[1].Value) + "'");
         }
 

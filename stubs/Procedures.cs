@@ -9,7 +9,7 @@
 //   even with no rows; values keep the type the client sent them in: the library sends most as strings, which
 //   SQLite compares with a number literal as text ('0' <= 0 is false), so CAST such a parameter where no column's
 //   affinity converts it;
-// - the text gets the same rewriting as batches (dbo., TOP n, @@IDENTITY, GETDATE(), N'…', 'M/d/yyyy …' dates);
+// - the text gets the same rewriting as batches (dbo., TOP n, @@IDENTITY, GETDATE(), 'M/d/yyyy …' dates);
 // - the whole procedure runs under the catalog lock inside a SAVEPOINT that is rolled back if a statement fails
 //   (the error then goes back to the caller);
 // - each output parameter comes back with the final value of the variable of its name (NULL if none was set).

@@ -8,11 +8,6 @@ namespace CydeDex.utility
         /// <summary>
         /// 失败
         /// </summary>
-        failed,
-
-        /// <summary>
-        /// 成功
-        /// </summary>
-        success
+        failed
     }
 }
