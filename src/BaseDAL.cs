@@ -610,7 +610,7 @@ namespace CydeDex.DAL
         public JArray GetNextAndPre(int id, SearchCondition condition)
         {
             JArray jsonArray = new JArray();
-            string sqlStr = string.Format("SELECT {0},{1} as Code FROM (SELECT TOP 1 {0},{1} as Code FROM dbo.{2} {3} AND Id<{4} ORDER BY {0} DESC) tb union all SELECT TOP 1 {0},{1} as Code FROM dbo.{2} {3} AND Id>{4}", "Id", _primaryKey, _tableName, condition.ConditionStr, id);
+            string sqlStr = string.Format("SELECT {0},Code FROM (SELECT TOP 1 {0},{1} as Code FROM dbo.{2} {3} AND Id<{4} ORDER BY {0} DESC) tb union all SELECT TOP 1 {0},{1} as Code FROM dbo.{2} {3} AND Id>{4}", "Id", _primaryKey, _tableName, condition.ConditionStr, id);
             using (SqlDataReader dr = SqlHelper.ExecuteReader(_sqlCon, CommandType.Text, sqlStr))
             {
                 while (dr.Read())
