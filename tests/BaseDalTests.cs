@@ -120,6 +120,11 @@ namespace CydeDex.Tests
 
             Assert.Equal(new[] { pre, next }, result.Select(j => (int)j["Id"]));
             Assert.Equal(new[] { pre.ToString(), next.ToString() }, result.Select(j => (string)j["Code"]));
+
+            // Order is keyed by OrderCode: Code is that key.
+            Order orders = DALFactory<Order>.Instance;
+            int[] ids = new[] { "A1", "A2", "A3" }.Select(code => Convert.ToInt32(orders.InsertRetIdentity(new JObject { ["CompanyCode"] = com, ["OrderCode"] = code }.ToString()))).ToArray();
+            Assert.Equal(new[] { ids[0] + " A1", ids[2] + " A3" }, orders.GetNextAndPre(ids[1], sc).Select(j => j["Id"] + " " + j["Code"]));
         }
 
         [Fact]
