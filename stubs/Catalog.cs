@@ -107,6 +107,8 @@ namespace CydeDex.Stubs
                     if (r.FieldCount == 0)
                     {
                         string verb = Regex.Match(stmt, @"^\w+").Value.ToUpperInvariant();
+                        if (verb == "WITH") // the statement its common table expressions lead into: the first verb outside parentheses
+                            verb = Regex.Match(Regex.Replace(stmt, @"\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)", ""), @"\b(INSERT|UPDATE|DELETE|SELECT)\b", RegexOptions.IgnoreCase).Value.ToUpperInvariant();
                         int curCmd = verb == "INSERT" ? 0xC3 : verb == "DELETE" ? 0xC4 : verb == "UPDATE" ? 0xC5 : 0;
                         return new StatementResult { Affected = r.RecordsAffected, CurCmd = curCmd };
                     }
