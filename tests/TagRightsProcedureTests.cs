@@ -57,6 +57,11 @@ namespace CydeDex.Tests
             var tags = DALFactory<MemberTag>.Instance.List("where CompanyCode = '" + comCode + "'");
             Assert.Equal(new[] { 1, 2, 3, 6, 7, 8 }, tags.Select(t => t.SystemType).OrderBy(t => t));
             Assert.All(tags, t => Assert.Equal(1, t.IsSystem));
+
+            // Through BaseDAL's helper: true only when the procedure inserted rows.
+            var other = new JObject { { "CompanyCode", TestData.NewCompany() } };
+            Assert.True(DALFactory<MemberTag>.Instance.ExecuteNonQuery(other, "proc_Mem_SystemMemberTagInsert"));
+            Assert.False(DALFactory<MemberTag>.Instance.ExecuteNonQuery(other, "proc_Mem_SystemMemberTagInsert"));
         }
 
         [Fact]
@@ -198,6 +203,12 @@ namespace CydeDex.Tests
             Assert.Equal(70m, DALFactory<Member>.Instance.FindByPrimaryKey(member.Id.ToString()).Points);
             var orders = DALFactory<MemberExchangeOrder>.Instance.List(Where(comCode, member.Id));
             Assert.Equal("E1 30", string.Join(";", orders.Select(o => o.OrderCode + " " + o.Points)));
+
+            // BaseDAL's helper sends every value as text.
+            var para = new Dictionary<string, string> { { "OrderCode", "E3" }, { "Points", "30" }, { "MemberId", member.Id.ToString() }, { "CompanyCode", comCode } };
+            Assert.True(DALFactory<MemberExchangeOrder>.Instance.ExecuteNonQuery(para, "proc_Mem_PointExchange", out string textMsg));
+            Assert.Equal("", textMsg);
+            Assert.Equal(40m, DALFactory<Member>.Instance.FindByPrimaryKey(member.Id.ToString()).Points);
         }
     }
 }
