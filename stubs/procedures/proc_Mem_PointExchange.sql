@@ -2,7 +2,7 @@
 -- @ShopId and @ShopName stay unused: Member_ExchangeOrder has no shop column (v_MemberExchangeOrder takes the branch from the member).
 SET @msg = (
     SELECT CASE WHEN m.Id IS NULL THEN '会员不存在'
-        WHEN COALESCE(m.Points, 0) < @Points THEN '积分不足，当前积分：' || CAST(COALESCE(m.Points, 0) AS INTEGER)
+        WHEN COALESCE(m.Points, 0) < CAST(@Points AS INTEGER) THEN '积分不足，当前积分：' || CAST(COALESCE(m.Points, 0) AS INTEGER)
     END
     FROM (SELECT 1) LEFT JOIN Member m ON m.Id = @MemberId AND m.CompanyCode = @CompanyCode
 );
