@@ -212,6 +212,7 @@ namespace CydeDex.Tests
             TestData.AddMember(com, "13800000071", m => { m.DateAdded = day1; m.UserIdAdded = 3; m.UserNameAdded = "李"; });
             TestData.AddMember(com, "13800000072", m => { m.DateAdded = day1; m.UserIdAdded = 3; m.UserNameAdded = "李"; });
             TestData.AddMember(com, "13800000073", m => { m.DateAdded = day3; m.UserIdAdded = 4; });
+            TestData.AddMember(com, "13800000074", m => { m.DateAdded = day1; m.UserIdAdded = 3; m.UserNameAdded = "李"; m.Status = 0; });
             AddOrder(com, 0, "O-1", 10, day1, 3, "李");
             AddOrder(com, 0, "O-2", 5, day1.AddDays(1), 3, "李");
             AddOrder(com, 0, "O-3", 7, day3, 4, "王");
@@ -221,6 +222,7 @@ namespace CydeDex.Tests
 
             Assert.Equal("2", (string)members["MemberChartInfo"].Single()["MemberCount"]);
             Assert.Equal("李", (string)members["OpenAccountInfo"].Single()["UserNameAdded"]);
+            Assert.Equal("2", (string)members["OpenAccountInfo"].Single()["MemberCount"]);
             Assert.Equal(2, money["TotalMoneyInfo"].Count());
             Assert.Equal(15m, (decimal)money["SalerTotalMoneyInfo"].Single()["TotalMoney"]);
 
@@ -305,14 +307,18 @@ namespace CydeDex.Tests
 
             JObject first = Dal.MemberUpdate4PaySuccess(1, com, "13800000121", "", 3, "店3", "P-1", 80, DateTime.Now, details, 0, 0, 5, "李", 8, out string err1);
             Dal.MemberUpdate4PaySuccess(1, com, "", "C-1", 3, "店3", "P-2", 50, DateTime.Now, "[]", 0, 0, 5, "李", 5, out string err2);
+            Dal.MemberUpdate4PaySuccess(1, com, "", "C-1", 4, "店4", "P-4", 20, new DateTime(2026, 1, 2), "[]", 0, 0, 5, "李", 2, out _);
 
             MemberInfo after = Dal.FindByPrimaryKey(member.Id.ToString());
             Assert.Equal(member.Id.ToString(), (string)first["MemberId"]);
             Assert.Equal("", err1 + err2);
-            Assert.Equal(130m, after.TotalOrderMoney);
-            Assert.Equal(2, after.TotalOrderCount);
-            Assert.Equal(13m, after.Points);
-            Assert.Equal(2, DALFactory<MemberConsumeHistory>.Instance.Count("where MemberId = " + member.Id));
+            Assert.Equal(150m, after.TotalOrderMoney);
+            Assert.Equal(3, after.TotalOrderCount);
+            Assert.Equal(15m, after.Points);
+            Assert.Equal(3, DALFactory<MemberConsumeHistory>.Instance.Count("where MemberId = " + member.Id));
+            var shops = DALFactory<MemberInShopDetail>.Instance.List("where MemberId = " + member.Id).OrderBy(s => s.ShopId);
+            Assert.Equal(new[] { "3 店3 130 2 13", "4 店4 20 1 2" }, shops.Select(s => $"{s.ShopId} {s.ShopName} {s.TotalOrderMoney:0} {s.TotalOrderCount} {s.Points}"));
+            Assert.Equal(new DateTime(2026, 1, 2), shops.Last().LastConsumerDate);
             Assert.Equal(2, DALFactory<MemberConsumeDetail>.Instance.List("where MemberId = " + member.Id).Single().ProCount);
 
             JObject none = Dal.MemberUpdate4PaySuccess(1, com, "13900000000", "", 3, "店3", "P-3", 10, DateTime.Now, "[]", 0, 0, 5, "李", 1, out string err);
@@ -325,6 +331,7 @@ namespace CydeDex.Tests
         {
             string com = TestData.NewCompany();
             var member = TestData.AddMember(com, "13800000131");
+            AddInShop(com, member.Id, 3, 500);
             string details = "[{\"ProId\":1,\"ProCount\":1,\"ProPrice1\":100,\"Point\":10}]";
             Dal.MemberUpdate4PaySuccess(1, com, "13800000131", "", 3, "店3", "R-1", 100, DateTime.Now, details, 0, 5, 5, "李", 10, out _);
 
@@ -334,6 +341,8 @@ namespace CydeDex.Tests
             Assert.Equal(0m, after.TotalOrderMoney);
             Assert.Equal(0, after.TotalOrderCount);
             Assert.Equal(0m, after.Points);
+            MemberInShopDetailInfo shop = DALFactory<MemberInShopDetail>.Instance.List("where MemberId = " + member.Id).Single();
+            Assert.Equal((500m, 0, 0), (shop.TotalOrderMoney, shop.TotalOrderCount, shop.Points));
             Assert.Equal(member.Id, (int)result["MemberId"]);
             Assert.Equal(3, (int)result["ShopId"]);
             Assert.Equal(1, (int)result["Details"][0]["ProId"]);

@@ -1,4 +1,4 @@
--- proc_Mem_MemberUpdate4PaySuccess, the stand-in's version: after a paid order, finds the company's member by card @CardNo (else phone @Phone, earliest first), adds the order to its money, count and points,
+-- proc_Mem_MemberUpdate4PaySuccess, the stand-in's version: after a paid order, finds the company's member by card @CardNo (else phone @Phone, earliest first), adds the order to its money, count and points (and to its Member_InShopDetail row for @ShopId, made when missing, with the last consumer date),
 -- records it in Member_ConsumeHistory and its lines (@OrderDetails, the JSON array of MemberPointRule: ProId, ProName, ProCount, ProPrice1, Brand, CategoryId, CategoryName, RootCateId, SNCode, Point)
 -- in Member_ConsumeDetail, and returns the member's Id, OpenId, KFId, NickName. Lines MemberPointRule.GetOrderPoint already saved for the order (MemberId 0) are given the member instead of saved again.
 -- No member: @msg, nothing written, and one row of NULLs (the caller reads the first row whenever a table comes back).
@@ -14,6 +14,15 @@ SET TotalOrderMoney = COALESCE(TotalOrderMoney, 0) + @OrderMoney,
     TotalOrderCount = COALESCE(TotalOrderCount, 0) + 1,
     Points = COALESCE(Points, 0) + @Points
 WHERE Id = @MemberId;
+INSERT INTO Member_InShopDetail (DateAdded, CompanyCode, MemberId, ShopId, ShopName, Points, TotalOrderCount, TotalOrderMoney)
+SELECT GETDATE(), @CompanyCode, @MemberId, @ShopId, @ShopName, 0, 0, 0
+WHERE @MemberId IS NOT NULL AND NOT EXISTS (SELECT 1 FROM Member_InShopDetail d WHERE d.MemberId = @MemberId AND d.ShopId = @ShopId);
+UPDATE Member_InShopDetail
+SET TotalOrderMoney = COALESCE(TotalOrderMoney, 0) + @OrderMoney,
+    TotalOrderCount = COALESCE(TotalOrderCount, 0) + 1,
+    Points = COALESCE(Points, 0) + @Points,
+    LastConsumerDate = @OrderDate
+WHERE MemberId = @MemberId AND ShopId = @ShopId;
 INSERT INTO Member_ConsumeHistory (DateAdded, CompanyCode, Points, OrderCode, OrderDate, Source, MemberId, Details, OrderMoney, Phone, VipCardNum,
     UserIdAdded, UserNameAdded, ShopId, ShopName, Status, Discount, VoucherDiscount, VipDiscount)
 SELECT GETDATE(), @CompanyCode, @Points, @OrderCode, @OrderDate, @Source, m.Id, @OrderDetails, @OrderMoney, m.Phone, COALESCE(NULLIF(@CardNo, ''), m.VipCardNum),
