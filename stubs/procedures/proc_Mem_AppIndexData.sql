@@ -2,9 +2,9 @@
 -- @Role 1 (head office) the whole company, 2 (branch company) and 3 (shop) the members of shop @BranchId (no table maps a branch company to its shops). @UserId is unused: the calling code does not show a per-user scope.
 SET @MembersTotal = (
     SELECT COUNT(*) FROM Member m
-    WHERE m.CompanyCode = @CompanyCode AND m.Status = 1 AND (@Role = 1 OR m.ShopId = @BranchId)
+    WHERE m.CompanyCode = @CompanyCode AND m.Status = 1 AND (CAST(@Role AS INTEGER) = 1 OR m.ShopId = @BranchId)
 );
 SET @MembersToday = (
     SELECT COUNT(*) FROM Member m
-    WHERE m.CompanyCode = @CompanyCode AND m.Status = 1 AND (@Role = 1 OR m.ShopId = @BranchId) AND date(m.DateAdded) = date(GETDATE())
+    WHERE m.CompanyCode = @CompanyCode AND m.Status = 1 AND (CAST(@Role AS INTEGER) = 1 OR m.ShopId = @BranchId) AND date(m.DateAdded) = date(GETDATE())
 )

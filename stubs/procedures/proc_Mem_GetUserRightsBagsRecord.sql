@@ -4,10 +4,10 @@ SET @TotalRows = (
     FROM Member_UserRightsBags ub
     LEFT JOIN Member m ON m.Id = ub.MemberId
     WHERE ub.CompanyCode = @CompanyCode
-        AND (@ShopId <= 0 OR ub.ShopId = @ShopId)
+        AND (CAST(@ShopId AS INTEGER) <= 0 OR ub.ShopId = @ShopId)
         AND (@Phone = '' OR m.Phone = @Phone)
-        AND (@BagId <= 0 OR ub.BagId = @BagId)
-        AND (@Source <= 0 OR ub.Source = @Source)
+        AND (CAST(@BagId AS INTEGER) <= 0 OR ub.BagId = @BagId)
+        AND (CAST(@Source AS INTEGER) <= 0 OR ub.Source = @Source)
         AND (@StartDate = '' OR date(ub.DateAdded) >= date(@StartDate))
         AND (@EndDate = '' OR date(ub.DateAdded) <= date(@EndDate))
 );
@@ -18,10 +18,10 @@ FROM Member_UserRightsBags ub
 LEFT JOIN Member m ON m.Id = ub.MemberId
 LEFT JOIN Member_RightsBag b ON b.Id = ub.BagId
 WHERE ub.CompanyCode = @CompanyCode
-    AND (@ShopId <= 0 OR ub.ShopId = @ShopId)
+    AND (CAST(@ShopId AS INTEGER) <= 0 OR ub.ShopId = @ShopId)
     AND (@Phone = '' OR m.Phone = @Phone)
-    AND (@BagId <= 0 OR ub.BagId = @BagId)
-    AND (@Source <= 0 OR ub.Source = @Source)
+    AND (CAST(@BagId AS INTEGER) <= 0 OR ub.BagId = @BagId)
+    AND (CAST(@Source AS INTEGER) <= 0 OR ub.Source = @Source)
     AND (@StartDate = '' OR date(ub.DateAdded) >= date(@StartDate))
     AND (@EndDate = '' OR date(ub.DateAdded) <= date(@EndDate))
 ORDER BY ub.DateAdded DESC, ub.Id DESC

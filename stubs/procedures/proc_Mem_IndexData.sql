@@ -11,7 +11,7 @@ SET @Money = (
         'today', COALESCE(SUM(CASE WHEN date(h.OrderDate) = @Today THEN h.OrderMoney END), 0),
         'lastDay', COALESCE(SUM(CASE WHEN date(h.OrderDate) = date(@Today, '-1 day') THEN h.OrderMoney END), 0))
     FROM Member_ConsumeHistory h
-    WHERE h.CompanyCode = @CompanyCode AND (@ShopId <= 0 OR h.ShopId = @ShopId)
+    WHERE h.CompanyCode = @CompanyCode AND (CAST(@ShopId AS INTEGER) <= 0 OR h.ShopId = @ShopId)
 );
 SET @Members = (
     SELECT json_object(
@@ -21,7 +21,7 @@ SET @Members = (
         'today', COALESCE(SUM(m.Status = 1 AND date(m.DateAdded) = @Today), 0),
         'lastDay', COALESCE(SUM(m.Status = 1 AND date(m.DateAdded) = date(@Today, '-1 day')), 0))
     FROM Member m
-    WHERE m.CompanyCode = @CompanyCode AND (@ShopId <= 0 OR m.ShopId = @ShopId)
+    WHERE m.CompanyCode = @CompanyCode AND (CAST(@ShopId AS INTEGER) <= 0 OR m.ShopId = @ShopId)
 );
 SET @Fans = (
     SELECT json_object(
@@ -47,7 +47,7 @@ SET @Service = (
         'lastDay', COUNT(DISTINCT CASE WHEN s.d = date(@Today, '-1 day') THEN s.MemUser END))
     FROM s
     JOIN Member m ON 'wx_' || @CompanyCode || '_' || m.Id = s.MemUser
-    WHERE @ShopId <= 0 OR m.ShopId = @ShopId
+    WHERE CAST(@ShopId AS INTEGER) <= 0 OR m.ShopId = @ShopId
 );
 SET @TotalMemberCount = json_extract(@Members, '$.total');
 SET @TotalFansCount = json_extract(@Fans, '$.total');

@@ -24,7 +24,7 @@ SET @Members = (
         'qywxLost', COALESCE(SUM(EXISTS (SELECT 1 FROM Member_LostRecord l WHERE l.MemberId = m.Id AND l.Channel = 2 AND date(l.DateAdded) = @Today)), 0),
         'qywxLostMembers', COALESCE(SUM(m.Status = 1 AND EXISTS (SELECT 1 FROM Member_LostRecord l WHERE l.MemberId = m.Id AND l.Channel = 2 AND date(l.DateAdded) = @Today)), 0))
     FROM Member m
-    WHERE m.CompanyCode = @CompanyCode AND (@ShopId <= 0 OR m.ShopId = @ShopId)
+    WHERE m.CompanyCode = @CompanyCode AND (CAST(@ShopId AS INTEGER) <= 0 OR m.ShopId = @ShopId)
 );
 SET @QYWXFansNum = json_extract(@Members, '$.qywxFans');
 SET @QYWXMemberNum = json_extract(@Members, '$.qywxMembers');

@@ -6,7 +6,7 @@ SELECT m.Phone, m.RealName, m.OpenId, m.NickName, m.AvatarUrl, m.Gender, m.Birth
     CAST(julianday(date(GETDATE())) - julianday(date(m.DateAdded)) AS INTEGER) AS JoinDays,
     (SELECT COUNT(*) FROM Member_UserVouchers v
         WHERE v.MemberId = m.Id AND v.Status = 1 AND (v.ExpireDate IS NULL OR v.ExpireDate > GETDATE())
-            AND (@ShopId <= 0 OR EXISTS (SELECT 1 FROM Member_UserRightsBags b WHERE b.BagUid = v.BagUid AND b.ShopId = @ShopId))) AS CouponsCount,
+            AND (CAST(@ShopId AS INTEGER) <= 0 OR EXISTS (SELECT 1 FROM Member_UserRightsBags b WHERE b.BagUid = v.BagUid AND b.ShopId = @ShopId))) AS CouponsCount,
     m.Source, m.CompanyCode, m.TotalOrderMoney, COALESCE(m.TotalOrderCount, 0) AS TotalOrderCount
 FROM Member m
 WHERE m.Id = @Id;

@@ -5,12 +5,12 @@ SET @TotalRows = (
     FROM Member m
     JOIN Member_InShopDetail d ON d.MemberId = m.Id AND d.ShopId = @ShopId
     WHERE m.CompanyCode = @CompanyCode
-        AND (@SystemType = 1
+        AND (CAST(@SystemType AS INTEGER) = 1
             OR @SystemType IN (2, 3) AND m.OpenId IN (SELECT f.openid FROM WX_Fans f WHERE f.CompanyCode = @CompanyCode)
-                AND (@SystemType = 2 OR COALESCE(m.Phone, '') = '')
-            OR @SystemType = 6 AND strftime('%m', m.BirthDay) = strftime('%m', GETDATE())
-            OR @SystemType = 7 AND COALESCE(d.TotalOrderMoney, 0) = 0
-            OR @SystemType = 8 AND m.DateAdded > datetime(GETDATE(), '-30 days'))
+                AND (CAST(@SystemType AS INTEGER) = 2 OR COALESCE(m.Phone, '') = '')
+            OR CAST(@SystemType AS INTEGER) = 6 AND strftime('%m', m.BirthDay) = strftime('%m', GETDATE())
+            OR CAST(@SystemType AS INTEGER) = 7 AND COALESCE(d.TotalOrderMoney, 0) = 0
+            OR CAST(@SystemType AS INTEGER) = 8 AND m.DateAdded > datetime(GETDATE(), '-30 days'))
 );
 SET @TotalPages = (@TotalRows + @PageSize - 1) / @PageSize;
 SELECT m.Id, m.DateAdded, m.CompanyCode, m.AvatarUrl, m.RealName, m.Gender, m.NickName, m.OpenId, m.Phone, m.BirthDay,
@@ -19,11 +19,11 @@ SELECT m.Id, m.DateAdded, m.CompanyCode, m.AvatarUrl, m.RealName, m.Gender, m.Ni
 FROM Member m
 JOIN Member_InShopDetail d ON d.MemberId = m.Id AND d.ShopId = @ShopId
 WHERE m.CompanyCode = @CompanyCode
-    AND (@SystemType = 1
+    AND (CAST(@SystemType AS INTEGER) = 1
         OR @SystemType IN (2, 3) AND m.OpenId IN (SELECT f.openid FROM WX_Fans f WHERE f.CompanyCode = @CompanyCode)
-            AND (@SystemType = 2 OR COALESCE(m.Phone, '') = '')
-        OR @SystemType = 6 AND strftime('%m', m.BirthDay) = strftime('%m', GETDATE())
-        OR @SystemType = 7 AND COALESCE(d.TotalOrderMoney, 0) = 0
-        OR @SystemType = 8 AND m.DateAdded > datetime(GETDATE(), '-30 days'))
+            AND (CAST(@SystemType AS INTEGER) = 2 OR COALESCE(m.Phone, '') = '')
+        OR CAST(@SystemType AS INTEGER) = 6 AND strftime('%m', m.BirthDay) = strftime('%m', GETDATE())
+        OR CAST(@SystemType AS INTEGER) = 7 AND COALESCE(d.TotalOrderMoney, 0) = 0
+        OR CAST(@SystemType AS INTEGER) = 8 AND m.DateAdded > datetime(GETDATE(), '-30 days'))
 ORDER BY m.DateAdded DESC, m.Id DESC
 LIMIT @PageSize OFFSET (@PageIndex - 1) * @PageSize;

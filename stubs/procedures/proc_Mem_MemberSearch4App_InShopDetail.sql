@@ -3,12 +3,12 @@
 -- @Condition and @Sort are unused, the calling code does not show what their values mean; @UserId too. No table holds an enterprise-WeChat external contact id, so corp_external_user_id is NULL.
 SET @TotalMemberCount = (
     SELECT COUNT(*) FROM Member m
-    WHERE m.CompanyCode = @CompanyCode AND (@Role = 1 OR EXISTS (SELECT 1 FROM Member_InShopDetail s WHERE s.MemberId = m.Id AND s.ShopId = @BranchId))
+    WHERE m.CompanyCode = @CompanyCode AND (CAST(@Role AS INTEGER) = 1 OR EXISTS (SELECT 1 FROM Member_InShopDetail s WHERE s.MemberId = m.Id AND s.ShopId = @BranchId))
 );
 SET @Ids = (
     SELECT json_group_array(Id) FROM (
         SELECT m.Id FROM Member m
-        WHERE m.CompanyCode = @CompanyCode AND (@Role = 1 OR EXISTS (SELECT 1 FROM Member_InShopDetail s WHERE s.MemberId = m.Id AND s.ShopId = @BranchId))
+        WHERE m.CompanyCode = @CompanyCode AND (CAST(@Role AS INTEGER) = 1 OR EXISTS (SELECT 1 FROM Member_InShopDetail s WHERE s.MemberId = m.Id AND s.ShopId = @BranchId))
             AND (COALESCE(@Keys, '') = '' OR m.Phone LIKE '%' || @Keys || '%' OR m.RealName LIKE '%' || @Keys || '%'
                 OR m.NickName LIKE '%' || @Keys || '%' OR m.VipCardNum LIKE '%' || @Keys || '%')
         ORDER BY m.DateAdded DESC, m.Id DESC
@@ -20,6 +20,6 @@ SELECT m.Id, m.Phone, m.RealName, m.DateAdded, COALESCE(s.TotalOrderMoney, m.Tot
     COALESCE(s.ShopId, m.ShopId) AS ShopId, m.corp_user_id, NULL AS corp_external_user_id
 FROM json_each(@Ids) j
 JOIN Member m ON m.Id = j.value
-LEFT JOIN Member_InShopDetail s ON s.MemberId = m.Id AND s.ShopId = @BranchId AND @Role <> 1
+LEFT JOIN Member_InShopDetail s ON s.MemberId = m.Id AND s.ShopId = @BranchId AND CAST(@Role AS INTEGER) <> 1
 ORDER BY j.key
 LIMIT @PageSize OFFSET (@PageIndex - 1) * @PageSize

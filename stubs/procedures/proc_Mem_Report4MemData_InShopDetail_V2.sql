@@ -16,18 +16,18 @@
 --   ChatMemberCount = those members with a Member_ImMsgRecord between them and the user (FromId, ToId) within the range
 --   their orders are the orders of those members at the shop of their membership, evaluations the Member_OrderEvaluation rows of those orders (average score to 2 places)
 -- The caller totals all rows and pages them in memory, so every row comes back and @PageIndex is unused.
-SET @TotalRows = CASE WHEN @Type = 1
+SET @TotalRows = CASE WHEN CAST(@Type AS INTEGER) = 1
     THEN (SELECT COUNT(*) FROM (SELECT COALESCE(ShopId, 0) FROM Member_InShopDetail WHERE CompanyCode = @CompanyCode AND ShopId = @ShopId
         UNION SELECT COALESCE(ShopId, 0) FROM Member_ConsumeHistory WHERE CompanyCode = @CompanyCode AND ShopId = @ShopId))
-    ELSE (SELECT COUNT(DISTINCT CASE WHEN @Type = 2 THEN d.KFId ELSE d.UserIdAdded END) FROM Member_InShopDetail d JOIN Member m ON m.Id = d.MemberId
-        WHERE d.CompanyCode = @CompanyCode AND d.ShopId = @ShopId AND CASE WHEN @Type = 2 THEN d.KFId ELSE d.UserIdAdded END > 0) END;
+    ELSE (SELECT COUNT(DISTINCT CASE WHEN CAST(@Type AS INTEGER) = 2 THEN d.KFId ELSE d.UserIdAdded END) FROM Member_InShopDetail d JOIN Member m ON m.Id = d.MemberId
+        WHERE d.CompanyCode = @CompanyCode AND d.ShopId = @ShopId AND CASE WHEN CAST(@Type AS INTEGER) = 2 THEN d.KFId ELSE d.UserIdAdded END > 0) END;
 SET @TotalPages = (@TotalRows + @PageSize - 1) / @PageSize;
 WITH r AS (SELECT date(@StartDate) AS d0, date(@EndDate) AS d1),
 u AS (
     SELECT d.MemberId, COALESCE(d.ShopId, 0) AS ShopId, d.ShopName, date(d.DateAdded) AS Day, COALESCE(m.Status, 0) AS Status,
         COALESCE(m.OpenId, '') AS OpenId, COALESCE(m.corp_user_id, '') AS CorpUserId,
-        CASE WHEN @Type = 2 THEN d.KFId ELSE d.UserIdAdded END AS UserId,
-        CASE WHEN @Type = 2 THEN d.KFName ELSE d.UserNameAdded END AS UserName
+        CASE WHEN CAST(@Type AS INTEGER) = 2 THEN d.KFId ELSE d.UserIdAdded END AS UserId,
+        CASE WHEN CAST(@Type AS INTEGER) = 2 THEN d.KFName ELSE d.UserNameAdded END AS UserName
     FROM Member_InShopDetail d JOIN Member m ON m.Id = d.MemberId
     WHERE d.CompanyCode = @CompanyCode AND d.ShopId = @ShopId
 ),
@@ -91,7 +91,7 @@ SELECT ShopId, CASE WHEN ShopId = 0 THEN '0' ELSE ShopName END AS ShopName,
     OrderCount, OrderMoney,
     NULL AS UserIdAdded, NULL AS UserNameAdded, NULL AS Members, NULL AS MemberFans, NULL AS ChatMemberCount,
     NULL AS OrderEvaluationCount, NULL AS OrderEvaluationAvgScore
-FROM st WHERE @Type = 1
+FROM st WHERE CAST(@Type AS INTEGER) = 1
 UNION ALL
 SELECT NULL, ShopName,
     NULL, NULL, NULL, NULL, NULL,
@@ -99,5 +99,5 @@ SELECT NULL, ShopName,
     OrderCount, OrderMoney,
     UserId, UserName, Members, MemberFans, ChatMemberCount,
     OrderEvaluationCount, OrderEvaluationAvgScore
-FROM ut WHERE @Type <> 1
+FROM ut WHERE CAST(@Type AS INTEGER) <> 1
 ORDER BY ShopId, UserIdAdded;

@@ -16,18 +16,18 @@
 --   ChatMemberCount = those members with a Member_ImMsgRecord between them and the user (FromId, ToId) within the range
 --   their orders are the orders of those members, evaluations the Member_OrderEvaluation rows of those orders (average score to 2 places)
 -- The caller totals all rows and pages them in memory, so every row comes back and @PageIndex is unused.
-SET @TotalRows = CASE WHEN @Type = 1
+SET @TotalRows = CASE WHEN CAST(@Type AS INTEGER) = 1
     THEN (SELECT COUNT(*) FROM (SELECT COALESCE(ShopId, 0) FROM Member WHERE CompanyCode = @CompanyCode
         UNION SELECT COALESCE(ShopId, 0) FROM Member_ConsumeHistory WHERE CompanyCode = @CompanyCode))
-    ELSE (SELECT COUNT(DISTINCT CASE WHEN @Type = 2 THEN KFId ELSE UserIdAdded END) FROM Member
-        WHERE CompanyCode = @CompanyCode AND CASE WHEN @Type = 2 THEN KFId ELSE UserIdAdded END > 0) END;
+    ELSE (SELECT COUNT(DISTINCT CASE WHEN CAST(@Type AS INTEGER) = 2 THEN KFId ELSE UserIdAdded END) FROM Member
+        WHERE CompanyCode = @CompanyCode AND CASE WHEN CAST(@Type AS INTEGER) = 2 THEN KFId ELSE UserIdAdded END > 0) END;
 SET @TotalPages = (@TotalRows + @PageSize - 1) / @PageSize;
 WITH r AS (SELECT date(@StartDate) AS d0, date(@EndDate) AS d1),
 u AS (
     SELECT Id AS MemberId, COALESCE(ShopId, 0) AS ShopId, ShopName, date(DateAdded) AS Day, COALESCE(Status, 0) AS Status,
         COALESCE(OpenId, '') AS OpenId, COALESCE(corp_user_id, '') AS CorpUserId,
-        CASE WHEN @Type = 2 THEN KFId ELSE UserIdAdded END AS UserId,
-        CASE WHEN @Type = 2 THEN KFName ELSE UserNameAdded END AS UserName
+        CASE WHEN CAST(@Type AS INTEGER) = 2 THEN KFId ELSE UserIdAdded END AS UserId,
+        CASE WHEN CAST(@Type AS INTEGER) = 2 THEN KFName ELSE UserNameAdded END AS UserName
     FROM Member WHERE CompanyCode = @CompanyCode
 ),
 o AS (
@@ -90,7 +90,7 @@ SELECT ShopId, CASE WHEN ShopId = 0 THEN '0' ELSE ShopName END AS ShopName,
     OrderCount, OrderMoney,
     NULL AS UserIdAdded, NULL AS UserNameAdded, NULL AS Members, NULL AS MemberFans, NULL AS ChatMemberCount,
     NULL AS OrderEvaluationCount, NULL AS OrderEvaluationAvgScore
-FROM st WHERE @Type = 1
+FROM st WHERE CAST(@Type AS INTEGER) = 1
 UNION ALL
 SELECT NULL, ShopName,
     NULL, NULL, NULL, NULL, NULL,
@@ -98,5 +98,5 @@ SELECT NULL, ShopName,
     OrderCount, OrderMoney,
     UserId, UserName, Members, MemberFans, ChatMemberCount,
     OrderEvaluationCount, OrderEvaluationAvgScore
-FROM ut WHERE @Type <> 1
+FROM ut WHERE CAST(@Type AS INTEGER) <> 1
 ORDER BY ShopId, UserIdAdded;

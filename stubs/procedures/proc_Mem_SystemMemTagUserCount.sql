@@ -2,14 +2,14 @@
 SET @c = (
     WITH s AS (
         SELECT m.Id, m.OpenId, m.BirthDay, m.DateAdded,
-            CASE WHEN @ShopId > 0 THEN d.TotalOrderMoney ELSE m.TotalOrderMoney END AS TotalOrderMoney
+            CASE WHEN CAST(@ShopId AS INTEGER) > 0 THEN d.TotalOrderMoney ELSE m.TotalOrderMoney END AS TotalOrderMoney
         FROM Member m
         LEFT JOIN Member_InShopDetail d ON d.MemberId = m.Id AND d.ShopId = @ShopId
-        WHERE m.CompanyCode = @CompanyCode AND (@ShopId <= 0 OR d.Id IS NOT NULL)
+        WHERE m.CompanyCode = @CompanyCode AND (CAST(@ShopId AS INTEGER) <= 0 OR d.Id IS NOT NULL)
     )
     SELECT json_object(
         'members', COUNT(*),
-        'fans', CASE WHEN @ShopId > 0
+        'fans', CASE WHEN CAST(@ShopId AS INTEGER) > 0
             THEN COALESCE(SUM(s.OpenId IN (SELECT f.openid FROM WX_Fans f WHERE f.CompanyCode = @CompanyCode)), 0)
             ELSE (SELECT COUNT(*) FROM WX_Fans f WHERE f.CompanyCode = @CompanyCode) END,
         'birth', COALESCE(SUM(strftime('%m', s.BirthDay) = strftime('%m', GETDATE())), 0),

@@ -5,5 +5,5 @@ SET @MemberCount = (
     FROM Member m
     JOIN Member_UserTags u ON u.MemberId = m.Id AND u.TagId = @TagId
     WHERE m.CompanyCode = @CompanyCode
-        AND (@ShopId <= 0 OR EXISTS (SELECT 1 FROM Member_InShopDetail d WHERE d.MemberId = m.Id AND d.ShopId = @ShopId))
+        AND (CAST(@ShopId AS INTEGER) <= 0 OR EXISTS (SELECT 1 FROM Member_InShopDetail d WHERE d.MemberId = m.Id AND d.ShopId = @ShopId))
 );
