@@ -408,7 +408,7 @@ namespace CydeDex.DAL
         /// <returns></returns>
         public int DeleteByCondition(string condition, SqlTransaction tran = null)
         {
-            if (condition == "")
+            if (string.IsNullOrWhiteSpace(condition))
             {
                 //禁止删除全部
                 return 0;

@@ -79,7 +79,7 @@ namespace CydeDex.Tests
 
             Assert.True(dal.Delete(first.ToString()));
             Assert.Null(dal.FindByPrimaryKey(first.ToString()));
-            Assert.Equal(0, dal.DeleteByCondition(""));
+            Assert.All(new[] { "", " ", null }, condition => Assert.Equal(0, dal.DeleteByCondition(condition)));
             Assert.Equal(2, dal.Count(Where(com)));
             Assert.Equal(1, dal.DeleteByCondition(Where(com) + " AND Level = 1"));
             Assert.Equal("C", dal.List(Where(com)).Single().Name);
