@@ -55,6 +55,7 @@ namespace CydeDex.DAL
                     List<MemberTagsInfo> tagList = DALFactory<MemberTag>.Instance.List(sc.ConditionStr);
                     if (tagList != null)
                     {
+                        List<MemberUserTagsInfo> userTags = DALFactory<MemberUserTags>.Instance.List(" WHERE MemberId=" + member.Id);
                         string tagsNew = "";
                         // AutoCondition 1 compares total money and 2 compares order count, both
                         // against AutoValue; any other value never matches.
@@ -71,9 +72,8 @@ namespace CydeDex.DAL
                                 tagsNew += info.Name.ToString() + ",";
                                 reached = true;
                             }
-                            // Each reached tag is inserted with no check against tags the member
-                            // already has, so repeated calls insert it again.
-                            if (reached && !string.IsNullOrEmpty(tagsNew))
+                            // A reached tag is inserted only when the member does not have it yet.
+                            if (reached && !string.IsNullOrEmpty(tagsNew) && !userTags.Exists(t => t.TagId == info.Id))
                             {
                                 MemberUserTagsInfo tag = new MemberUserTagsInfo() { CompanyCode = info.CompanyCode, MemberId = member.Id, TagColor = info.Color, TagId = info.Id, TagName = info.Name, DateAdded = DateTime.Now };
                                 DALFactory<MemberUserTags>.Instance.Insert(tag, null);

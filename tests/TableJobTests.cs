@@ -79,7 +79,7 @@ namespace CydeDex.Tests
         }
 
         [Fact]
-        public void MemberLevelAutoAddsReachedTagsAndMovesToTheHighestReachedLevel()
+        public void MemberLevelAutoAddsReachedTagsOnceAndMovesToTheHighestReachedLevel()
         {
             string com = TestData.NewCompany();
             int byMoney = AddTag(com, "ByMoney", 1, 1, 100);
@@ -93,6 +93,7 @@ namespace CydeDex.Tests
             MemberInfo member = TestData.AddMember(com, "13600000001", m => { m.TotalOrderMoney = 500; m.TotalOrderCount = 3; m.LevelId = start; m.LevelName = "L0"; });
 
             DALFactory<MemberLevel>.Instance.MemberLevelAuto(member);
+            DALFactory<MemberLevel>.Instance.MemberLevelAuto(DALFactory<Member>.Instance.FindByPrimaryKey(member.Id.ToString()));
 
             List<MemberUserTagsInfo> tags = DALFactory<MemberUserTags>.Instance.List(Where(com) + " AND MemberId = " + member.Id);
             Assert.Equal(new[] { (byMoney, "ByMoney", "ByMoney-color"), (byCount, "ByCount", "ByCount-color") }, tags.OrderBy(t => t.TagId).Select(t => (t.TagId, t.TagName, t.TagColor)));
