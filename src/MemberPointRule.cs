@@ -81,7 +81,11 @@ namespace CydeDex.DAL
                             // dropped before multiplying. For example, a total of 25 with
                             // ReachMoney 10 and PointsGive 3 gives (int)2.5 = 2, so 6 points.
                             point2 = (int)(price / rule.ReachMoney) * rule.PointsGive;
-                           
+                            // An upper limit of 0 or less means no cap, as for guests.
+                            if (rule.PointsGiveUpperLimit > 0 && point2 > rule.PointsGiveUpperLimit)
+                            {
+                                point2 = rule.PointsGiveUpperLimit;
+                            }
                         }
                     }
                     MemberConsumeDetailInfo model = new MemberConsumeDetailInfo

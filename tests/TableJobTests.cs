@@ -131,17 +131,17 @@ namespace CydeDex.Tests
         }
 
         [Fact]
-        public void GetOrderPoint1GivesUncappedPointsAndRecordsTheMember()
+        public void GetOrderPoint1GivesCappedPointsAndRecordsTheMember()
         {
             string com = TestData.NewCompany();
             AddPointRule(com, 5, 10, 3, 0);
             AddPointRule(com, 0, 20, 1, 2);
             JArray lines = OrderLines();
 
-            Assert.Equal(10, DALFactory<MemberPointRule>.Instance.GetOrderPoint1(com, "M1", 42, ref lines));
+            Assert.Equal(8, DALFactory<MemberPointRule>.Instance.GetOrderPoint1(com, "M1", 42, ref lines));
 
-            Assert.Equal(new[] { 6, 4, 0 }, lines.Select(l => (int)l["Point"]));
-            Assert.Equal(new[] { (6, 42, 25m), (4, 42, 90m), (0, 42, 3m) }, ConsumeDetails(com, "M1").Select(d => (d.ProPoints, d.MemberId, d.ProPrice1 * d.ProCount)));
+            Assert.Equal(new[] { 6, 2, 0 }, lines.Select(l => (int)l["Point"]));
+            Assert.Equal(new[] { (6, 42, 25m), (2, 42, 90m), (0, 42, 3m) }, ConsumeDetails(com, "M1").Select(d => (d.ProPoints, d.MemberId, d.ProPrice1 * d.ProCount)));
         }
 
         [Fact]
