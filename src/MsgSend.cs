@@ -36,9 +36,7 @@ namespace CydeDex.DAL
             entity.MediaId = DataConvert.ToString(dr["MediaId"], "");
             entity.Result = DataConvert.ToString(dr["Result"], "");
             entity.SentCount = DataConvert.ToInt32(dr["SentCount"], 0);
-            // MsgId is parsed with long.Parse rather than DataConvert, so a NULL or non-numeric
-            // MsgId column throws here instead of falling back to a default.
-            entity.MsgId = long.Parse(dr["MsgId"].ToString());
+            entity.MsgId = DataConvert.ToInt64(dr["MsgId"], 0);
             entity.ErrorCount = DataConvert.ToInt32(dr["ErrorCount"], 0);
             entity.SentContent = DataConvert.ToString(dr["SentContent"], "");
             return entity;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using CydeDex.DAL;
 using CydeDex.Model;
@@ -108,6 +109,15 @@ namespace CydeDex.Tests
             Assert.Equal(0, (int)text["errcode"]);
             Assert.Equal(0, (int)image["errcode"]);
             Assert.NotEqual((long)text["msg_id"], (long)image["msg_id"]);
+        }
+
+        [Fact]
+        public void HistoryListReadsASendThatGotNoMsgId()
+        {
+            string com = TestData.NewCompany();
+            DALFactory<MsgSend>.Instance.Insert("{\"CompanyCode\":\"" + com + "\",\"Title\":\"春季新品\",\"Result\":\"45009\"}");
+
+            Assert.Equal(0, DALFactory<MsgSend>.Instance.List(" WHERE CompanyCode = '" + com + "'").Single().MsgId);
         }
 
         [Fact]
