@@ -274,9 +274,8 @@ namespace CydeDex.DAL
             else
             {
                 re.Add("local_url", local_name);
-                // The material record is saved on a background task that is not awaited, so the
-                // response returns before the insert finishes and any insert exception is never
-                // seen here.
+                // The material record is saved on a background task that is waited for, so an
+                // insert exception reaches the caller.
                 Task task= Task.Run(() =>
                 {
                     WxMaterialInfo info = new WxMaterialInfo()
@@ -288,6 +287,7 @@ namespace CydeDex.DAL
                     };
                     DALFactory<WxMaterial>.Instance.Insert(info,null);
                 });
+                task.GetAwaiter().GetResult();
             }
             return JsonConvert.SerializeObject(re);
         }
