@@ -29,7 +29,7 @@ namespace CydeDex.DAL
             u.show_cover_pic =DataConvert.ToInt32(dr["show_cover_pic"], 0);
             u.content= DataConvert.ToString(dr["content"], "");
             u.content_source_url = DataConvert.ToString(dr["content_source_url"], "");
-            u.zol_short_title = DataConvert.ToString(dr["material_uuid"], "");
+            u.material_uuid = DataConvert.ToString(dr["material_uuid"], "");
             u.zol_short_title = DataConvert.ToString(dr["zol_short_title"], "");
             u.zol_firstImg = DataConvert.ToString(dr["zol_firstImg"], "");
             // 0 is the fallback, so a missing index reads the same as a stored 0.

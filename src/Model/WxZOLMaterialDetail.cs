@@ -20,5 +20,6 @@ namespace CydeDex.Model
         public string zol_short_title { get; set; }
         public string zol_firstImg { get; set; }
         public int article_index { get; set; }
+        public string material_uuid { get; set; }
     }
 }
