@@ -264,8 +264,7 @@ namespace CydeDex.DAL
         /// <param name="orderCode"></param>
         public void RightsBagReturn(int proId, int memberId, int count, string orderCode)
         {
-            // Refund failures never reach the caller. Both a @msg error and a thrown exception are
-            // only logged.
+            // A @msg error and a thrown exception are both logged, then raised to the caller.
             string errMsg = string.Empty;
             try
             {
@@ -280,17 +279,19 @@ namespace CydeDex.DAL
                 using (SqlHelper.ExecuteDataset(_sqlCon, CommandType.StoredProcedure, "proc_Mem_UserRightsBagReturn", prams))
                 {
                     errMsg = prams[prams.Length - 1].Value.ToString();
-                    // A non-empty @msg means the procedure reported a failure. It is logged, but
-                    // the method still returns normally.
+                    // A non-empty @msg means the procedure reported a failure. It is logged and
+                    // raised as MyException.
                     if (!string.IsNullOrEmpty(errMsg))
                     {
                         Log.Error(GetType(), "礼包退货失败,msg=" + errMsg);
+                        throw new MyException(errMsg);
                     }
                 }
             }
             catch (Exception ex)
             {
                 Log.Error(GetType(), "礼包退货失败", ex);
+                throw;
             }
         }
     }

@@ -164,6 +164,7 @@ namespace CydeDex.Tests
             Assert.Equal(new[] { "O1", "O2" }, bags.Select(x => x.SourceOrder).OrderBy(x => x));
             Assert.Equal(2, DALFactory<MemberUserRights>.Instance.Count(Where(comCode, member.Id)));
             Assert.Equal(4, DALFactory<MemberUserVouchers>.Instance.Count(Where(comCode, member.Id)));
+            Assert.Equal("未找到该订单的礼包", Assert.Throws<MyException>(() => DALFactory<MemberUserRights>.Instance.RightsBagReturn(proId, member.Id, 1, "O9")).Message);
         }
 
         [Fact]
