@@ -615,10 +615,8 @@ namespace CydeDex.DAL
                 var totalFansCount = DataConvert.ToInt32(parms[parms.Length - 19].Value.ToString(), 0);
                 var totalUnSubscribeFansCount = DataConvert.ToInt32(parms[parms.Length - 18].Value.ToString(), 0);
 
-                // The weekly money totals go through ToInt32 even though they are declared as
-                // decimal outputs. Only the daily totals go through ToDecimal.
-                decimal totalMoneyOfThisWeek = DataConvert.ToInt32(parms[parms.Length - 17].Value.ToString(), 0);
-                decimal totalMoneyOfLastWeek = DataConvert.ToInt32(parms[parms.Length - 16].Value.ToString(), 0);
+                decimal totalMoneyOfThisWeek = DataConvert.ToDecimal(parms[parms.Length - 17].Value.ToString(), 0);
+                decimal totalMoneyOfLastWeek = DataConvert.ToDecimal(parms[parms.Length - 16].Value.ToString(), 0);
 
                 var totalMoneyOfToday = DataConvert.ToDecimal(parms[parms.Length - 15].Value.ToString(), 0);
                 var totalMoneyOfLastDay = DataConvert.ToDecimal(parms[parms.Length - 14].Value.ToString(), 0);

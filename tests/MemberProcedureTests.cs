@@ -181,6 +181,17 @@ namespace CydeDex.Tests
         }
 
         [Fact]
+        public void IndexDataRatesTheWeeksMoneyWithItsCents()
+        {
+            string com = TestData.NewCompany();
+            var member = TestData.AddMember(com, "13800000053");
+            AddOrder(com, member.Id, "W-1", 0.4m, DateTime.Now);
+            AddOrder(com, member.Id, "W-2", 0.3m, DateTime.Now.AddDays(-7));
+
+            Assert.Equal(33.33m, (decimal)Dal.MemberIndexData(com, 0)["MoneyInfo"]["MoneyRateOfThisWeek"]);
+        }
+
+        [Fact]
         public void IndexDataV2SplitsTheChannels()
         {
             string com = TestData.NewCompany();
