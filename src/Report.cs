@@ -229,7 +229,7 @@ namespace CydeDex.DAL
                                     int orderCount = (dr["OrderCount"].ToString() == "" ? 0 : DataConvert.ToInt32(dr["OrderCount"]));
                                     decimal orderMoney = (dr["OrderMoney"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderMoney"]));
                                     evaluationCountAll += (dr["OrderEvaluationCount"].ToString() == "" ? 0 : DataConvert.ToInt32(dr["OrderEvaluationCount"]));
-                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]));
+                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]) * DataConvert.ToInt32(dr["OrderEvaluationCount"]));
                                     orderMoneyAll += orderMoney;
                                     orderCountAll += orderCount;
                                     // Count and amount columns are passed through as strings here,
@@ -252,7 +252,7 @@ namespace CydeDex.DAL
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
                                         { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
-                                        { "MembersPerDay",((decimal)mbcount*(decimal)0.1/dayNum).ToString("0.00")},
+                                        { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
@@ -270,10 +270,10 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationScoreAll/(decimal)dayNum).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
-                                    { "MembersPerDay",((decimal)members*(decimal)0.1/dayNum).ToString("0.00")}
+                                    { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
                                 };
                             }
                         }
@@ -406,7 +406,7 @@ namespace CydeDex.DAL
                                     orderMoneyAll += orderMoney;
                                     orderCountAll += orderCount;
                                     evaluationCountAll += (dr["OrderEvaluationCount"].ToString() == "" ? 0 : DataConvert.ToInt32(dr["OrderEvaluationCount"]));
-                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]));
+                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]) * DataConvert.ToInt32(dr["OrderEvaluationCount"]));
                                     jsonRows.Add(
                                         new JObject()
                                         {
@@ -423,7 +423,7 @@ namespace CydeDex.DAL
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
                                         { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
-                                        { "MembersPerDay",((decimal)mbcount*(decimal)0.1/dayNum).ToString("0.00")},
+                                        { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
@@ -438,10 +438,10 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationScoreAll/(decimal)dayNum).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
-                                    { "MembersPerDay",((decimal)members*(decimal)0.1/dayNum).ToString("0.00")}
+                                    { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
                                 };
                             }
                         }
@@ -637,7 +637,7 @@ namespace CydeDex.DAL
                                     orderMoneyAll += orderMoney;
                                     orderCountAll += orderCount;
                                     evaluationCountAll += (dr["OrderEvaluationCount"].ToString() == "" ? 0 : DataConvert.ToInt32(dr["OrderEvaluationCount"]));
-                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]));
+                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]) * DataConvert.ToInt32(dr["OrderEvaluationCount"]));
                                     // Export rows leave out UserId. Every key named in the second
                                     // row of the column table must still be present on each row.
                                     jsonRows.Add(
@@ -655,7 +655,7 @@ namespace CydeDex.DAL
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
                                         { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
-                                        { "MembersPerDay",((decimal)mbcount*(decimal)0.1/dayNum).ToString("0.00")},
+                                        { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
@@ -670,10 +670,10 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationScoreAll/(decimal)dayNum).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
-                                    { "MembersPerDay",((decimal)members*(decimal)0.1/dayNum).ToString("0.00")}
+                                    { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
                                 };
                             }
                         }
@@ -828,7 +828,7 @@ namespace CydeDex.DAL
                                     orderMoneyAll += orderMoney;
                                     orderCountAll += orderCount;
                                     evaluationCountAll += (dr["OrderEvaluationCount"].ToString() == "" ? 0 : DataConvert.ToInt32(dr["OrderEvaluationCount"]));
-                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]));
+                                    evaluationScoreAll += (dr["OrderEvaluationAvgScore"].ToString() == "" ? 0m : DataConvert.ToDecimal(dr["OrderEvaluationAvgScore"]) * DataConvert.ToInt32(dr["OrderEvaluationCount"]));
                                     jsonRows.Add(
                                         new JObject()
                                         {
@@ -844,7 +844,7 @@ namespace CydeDex.DAL
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
                                         { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
-                                        { "MembersPerDay",((decimal)mbcount*(decimal)0.1/dayNum).ToString("0.00")},
+                                        { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
@@ -859,10 +859,10 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationScoreAll/(decimal)dayNum).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
-                                    { "MembersPerDay",((decimal)members*(decimal)0.1/dayNum).ToString("0.00")}
+                                    { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
                                 };
                             }
                         }

@@ -21,10 +21,10 @@ namespace CydeDex.Tests
         };
 
         [Theory]
-        [InlineData(0, 0, "平台,一号店", "31,32")] // proc_Mem_Report4MemData_V2
-        [InlineData(1, 0, "平台,一号店", "31,32")] // proc_Mem_Report4MemData_InShopDetailOfPlatform_V2
-        [InlineData(1, 7, "一号店", "31")]         // proc_Mem_Report4MemData_InShopDetail_V2
-        public void ReportGivesAShopRowAndAnAgentRowPerPath(int accessControl, int shopId, string shops, string agents)
+        [InlineData(0, 0, "平台,一号店", "31,32", "3.00")] // proc_Mem_Report4MemData_V2
+        [InlineData(1, 0, "平台,一号店", "31,32", "3.00")] // proc_Mem_Report4MemData_InShopDetailOfPlatform_V2
+        [InlineData(1, 7, "一号店", "31", "4.00")]         // proc_Mem_Report4MemData_InShopDetail_V2
+        public void ReportGivesAShopRowAndAnAgentRowPerPath(int accessControl, int shopId, string shops, string agents, string totalScore)
         {
             string comCode = Seed();
             Report report = DALFactory<Report>.Instance;
@@ -42,10 +42,11 @@ namespace CydeDex.Tests
             JArray agentRows = (JArray)agentReport["Data"];
             Assert.Equal(agents, string.Join(",", agentRows.Select(r => (string)r["UserId"])));
             JToken agent = agentRows[0];
-            Assert.Equal(new[] { "客服甲", "一号店", "2", "1", "1", "1", "100.00", "1", "100.00" },
+            Assert.Equal(new[] { "客服甲", "一号店", "2", "1", "1", "1", "100.00", "1", "100.00", "1.00" },
                 new[] { "UserNameAdded", "ShopName", "TotalMembers", "Members", "MemberFans", "ChatMemberCount", "OrderMoney",
-                    "OrderEvaluationCount", "MoneyPerDay" }.Select(k => (string)agent[k]));
+                    "OrderEvaluationCount", "MoneyPerDay", "MembersPerDay" }.Select(k => (string)agent[k]));
             Assert.Equal(4m, decimal.Parse((string)agent["OrderEvaluationAvgScore"]));
+            Assert.Equal(totalScore, (string)agentReport["Total"]["OrderEvaluationAvgScore"]);
             Assert.Equal(agentRows.Sum(r => decimal.Parse((string)r["OrderMoney"])).ToString("0.00"), (string)agentReport["Total"]["OrderMoney"]);
         }
 
@@ -81,8 +82,8 @@ namespace CydeDex.Tests
 
             List<string[]> agents = ReadSheet(report.ReportForMemberExport(comCode, 0, 0, Para(2)), "客服报表");
             Assert.Equal("客服", agents[0][0]);
-            Assert.Equal(new[] { "客服甲", "一号店", "2", "1", "1", "100", "1", "1", "4", "100", "100", "0.1", "1" }, agents[1]);
-            Assert.Equal(new[] { "合计", "", "3", "2", "1", "130", "2", "1", "4", "65", "130", "0.2", "1" }, agents[3]);
+            Assert.Equal(new[] { "客服甲", "一号店", "2", "1", "1", "100", "1", "1", "4", "100", "100", "1", "1" }, agents[1]);
+            Assert.Equal(new[] { "合计", "", "3", "2", "1", "130", "2", "2", "3", "65", "130", "2", "1" }, agents[3]);
 
             Assert.Equal("", report.ReportForMemberExport(comCode, 0, 0, Para(0)));
         }
@@ -96,7 +97,7 @@ namespace CydeDex.Tests
         /// A company with shop 7 (一号店, agent 31) and the platform (shop 0, agent 32), its members both in Member and in
         /// Member_InShopDetail. On Day: new member 1 (公众号, followed, chatted with agent 31, rated order A1), member 2
         /// (older, 企业微信) lost on 企业微信, temporary customer 3, platform member 4; orders A1 (member 1, 100) and A2
-        /// (walk-in, 50) at shop 7, A3 (member 4, 30) on the platform; and member 1's order A0 forty days before.
+        /// (walk-in, 50) at shop 7, A3 (member 4, 30, rated 2) on the platform; and member 1's order A0 forty days before.
         /// </summary>
         private static string Seed()
         {
@@ -110,6 +111,7 @@ namespace CydeDex.Tests
             AddOrder(comCode, "A2", 0, 7, 50m, Day.AddHours(12));
             AddOrder(comCode, "A3", m4, 0, 30m, Day.AddHours(13));
             Exec("INSERT INTO Member_OrderEvaluation (DateAdded, CompanyCode, OrderCode, Score) VALUES (@p0, @p1, 'A1', 4)", Day.AddHours(14), comCode);
+            Exec("INSERT INTO Member_OrderEvaluation (DateAdded, CompanyCode, OrderCode, Score) VALUES (@p0, @p1, 'A3', 2)", Day.AddHours(14), comCode);
             Exec("INSERT INTO WX_Fans (DateAdded, CompanyCode, openid, subscribe, subscribe_time) VALUES (@p0, @p1, 'o1', 1, @p2)",
                 Day, comCode, new DateTimeOffset(Day.AddHours(10)).ToUnixTimeSeconds().ToString());
             Exec("INSERT INTO Member_ImMsgRecord (DateAdded, CompanyCode, FromId, ToId) VALUES (@p0, @p1, '31', @p2)", Day.AddHours(10), comCode, m1.ToString());
