@@ -47,29 +47,29 @@ namespace CydeDex.DAL
 		public JObject GetIMMsgRecord(string comCode, JObject jsonPara)
 		{
 			JObject jObject = new JObject();
-			string valueExt = jsonPara.GetValueExt("memUser", "", false, true, "", "");
-			string valueExt2 = jsonPara.GetValueExt("kfUser", "", false, true, "", "");
-			string valueExt3 = jsonPara.GetValueExt("startDate", "", false, true, "", "");
-			string valueExt4 = jsonPara.GetValueExt("endDate", "", false, true, "", "");
+			string memUser = jsonPara.GetValueExt("memUser", "", false, true, "", "");
+			string kfUser = jsonPara.GetValueExt("kfUser", "", false, true, "", "");
+			string startDate = jsonPara.GetValueExt("startDate", "", false, true, "", "");
+			string endDate = jsonPara.GetValueExt("endDate", "", false, true, "", "");
 			// Paging is done by the stored procedure here, unlike GetChatedMembers, which pages in
 			// memory after filtering.
-			int valueExt5 = jsonPara.GetValueExt("pageIndex", 1, false, "");
-			int valueExt6 = jsonPara.GetValueExt("pageSize", 15, false, "");
+			int pageIndex = jsonPara.GetValueExt("pageIndex", 1, false, "");
+			int pageSize = jsonPara.GetValueExt("pageSize", 15, false, "");
 			PageInfo pageInfo = new PageInfo
 			{
-				PageIndex = valueExt5,
-				PageSize = valueExt6
+				PageIndex = pageIndex,
+				PageSize = pageSize
 			};
 			JArray jArray = new JArray();
 			SqlParameter[] parameterValues = new SqlParameter[]
 			{
 				new SqlParameter("@CompanyCode", comCode),
-				new SqlParameter("@MemberUser", valueExt),
-				new SqlParameter("@KFUser", valueExt2),
-				new SqlParameter("@StartDate", valueExt3),
-				new SqlParameter("@EndDate", valueExt4),
-				new SqlParameter("@PageIndex", valueExt5),
-				new SqlParameter("@PageSize", valueExt6),
+				new SqlParameter("@MemberUser", memUser),
+				new SqlParameter("@KFUser", kfUser),
+				new SqlParameter("@StartDate", startDate),
+				new SqlParameter("@EndDate", endDate),
+				new SqlParameter("@PageIndex", pageIndex),
+				new SqlParameter("@PageSize", pageSize),
 				new SqlParameter
 				{
 					ParameterName = "@TotalPages",
@@ -96,10 +96,10 @@ namespace CydeDex.DAL
 			{
 				// The last parameter is @msg; a non-empty value means the procedure reported an
 				// error, so it is raised before any output or rows are read.
-				string text = parameterValues[parameterValues.Length - 1].Value.ToString();
-				if (!string.IsNullOrEmpty(text))
+				string msg = parameterValues[parameterValues.Length - 1].Value.ToString();
+				if (!string.IsNullOrEmpty(msg))
 				{
-					throw new MyException(text.ToString());
+					throw new MyException(msg);
 				}
 				// Output parameters are read by position from the end: Length-3 is @TotalPages and
 				// Length-2 is @TotalRows. Inserting or reordering parameters after @PageIndex
@@ -111,8 +111,7 @@ namespace CydeDex.DAL
 					System.Data.DataTable dataTable = dataSet.Tables[0];
 					if (dataTable.Rows.Count > 0)
 					{
-						System.Data.DataRowCollection rows = dataTable.Rows;
-						foreach (System.Data.DataRow dataRow in rows)
+						foreach (System.Data.DataRow dataRow in dataTable.Rows)
 						{
 							jArray.Add(new JObject
 							{
@@ -158,7 +157,7 @@ namespace CydeDex.DAL
 			SqlParameter[] spParams = new SqlParameter[]
 			{
 				new SqlParameter("@CompanyCode", comCode),
-				new SqlParameter("@KFUser", string.Join<int>(",", kfIds)),
+				new SqlParameter("@KFUser", string.Join(",", kfIds)),
 				new SqlParameter
 				{
 					ParameterName = "@msg",
@@ -169,10 +168,10 @@ namespace CydeDex.DAL
 			};
 			using (System.Data.DataSet dataSet = SqlHelper.ExecuteDataset(this._sqlCon, System.Data.CommandType.StoredProcedure, "proc_Mem_GetChatedMemberCount", spParams))
 			{
-				string text = spParams[spParams.Length - 1].Value.ToString();
-				if (!string.IsNullOrEmpty(text))
+				string msg = spParams[spParams.Length - 1].Value.ToString();
+				if (!string.IsNullOrEmpty(msg))
 				{
-					throw new MyException(text.ToString());
+					throw new MyException(msg);
 				}
 				// With no result set an empty array is returned rather than an error.
 				if (dataSet.Tables.Count <= 0)
@@ -205,20 +204,20 @@ namespace CydeDex.DAL
 		public JObject GetChatedMembers(string comCode, JObject jsonPara)
 		{
 			JObject jObject = new JObject();
-			string valueExt = jsonPara.GetValueExt("Keys", "", false, true, "", "");
-			string valueExt2 = jsonPara.GetValueExt("kfUser", "", false, true, "", "");
-			int valueExt3 = jsonPara.GetValueExt("pageIndex", 1, false, "");
-			int valueExt4 = jsonPara.GetValueExt("pageSize", 15, false, "");
+			string keys = jsonPara.GetValueExt("Keys", "", false, true, "", "");
+			string kfUser = jsonPara.GetValueExt("kfUser", "", false, true, "", "");
+			int pageIndex = jsonPara.GetValueExt("pageIndex", 1, false, "");
+			int pageSize = jsonPara.GetValueExt("pageSize", 15, false, "");
 			PageInfo pageInfo = new PageInfo
 			{
-				PageIndex = valueExt3,
-				PageSize = valueExt4
+				PageIndex = pageIndex,
+				PageSize = pageSize
 			};
 			JArray jArray = new JArray();
 			SqlParameter[] parameterValues = new SqlParameter[]
 			{
 				new SqlParameter("@CompanyCode", comCode),
-				new SqlParameter("@KFUser", valueExt2),
+				new SqlParameter("@KFUser", kfUser),
 				new SqlParameter
 				{
 					ParameterName = "@msg",
@@ -229,25 +228,24 @@ namespace CydeDex.DAL
 			};
 			using (System.Data.DataSet dataSet = SqlHelper.ExecuteDataset(this._sqlCon, System.Data.CommandType.StoredProcedure, "proc_Mem_GetChatedMembers", parameterValues))
 			{
-				string text = parameterValues[parameterValues.Length - 1].Value.ToString();
-				if (!string.IsNullOrEmpty(text))
+				string msg = parameterValues[parameterValues.Length - 1].Value.ToString();
+				if (!string.IsNullOrEmpty(msg))
 				{
-					throw new MyException(text.ToString());
+					throw new MyException(msg);
 				}
 				if (dataSet.Tables.Count > 0)
 				{
 					System.Data.DataTable dataTable = dataSet.Tables[0];
 					if (dataTable.Rows.Count > 0)
 					{
-						System.Data.DataRowCollection rows = dataTable.Rows;
-						foreach (System.Data.DataRow dataRow in rows)
+						foreach (System.Data.DataRow dataRow in dataTable.Rows)
 						{
 							// The name filter runs in memory over every row the procedure returns,
 							// so totals and paging reflect only the matching members. The match is
 							// case-sensitive substring on RealName or NickName.
-							if (!string.IsNullOrEmpty(valueExt))
+							if (!string.IsNullOrEmpty(keys))
 							{
-								if (dataRow["RealName"].ToString().Contains(valueExt) || dataRow["NickName"].ToString().Contains(valueExt))
+								if (dataRow["RealName"].ToString().Contains(keys) || dataRow["NickName"].ToString().Contains(keys))
 								{
 									jArray.Add(new JObject
 									{
