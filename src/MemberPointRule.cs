@@ -53,21 +53,21 @@ namespace CydeDex.DAL
                 foreach (JObject product in details)
                 {
                     MemberPointRuleInfo rule = null;
-                    int point2 = 0;
-                    int delCateId = product.GetValueExt("RootCateId", 0);
+                    int linePoint = 0;
+                    int rootCateId = product.GetValueExt("RootCateId", 0);
                     // A rule for the exact RootCateId takes precedence over the CateId 0 fallback.
                     // If several rules share a CateId, the first one in list order is used.
-                    MemberPointRuleInfo info2 = list.Find(ti => ti.CateId== delCateId);
-                    if (info2 != null)
+                    MemberPointRuleInfo cateRule = list.Find(ti => ti.CateId== rootCateId);
+                    if (cateRule != null)
                     {
-                        rule = info2;
+                        rule = cateRule;
                     }
                     else
                     {
-                        MemberPointRuleInfo info3 = list.FirstOrDefault(ti => ti.CateId == 0);
-                        if (info3 != null)
+                        MemberPointRuleInfo defaultRule = list.FirstOrDefault(ti => ti.CateId == 0);
+                        if (defaultRule != null)
                         {
-                            rule = info3;
+                            rule = defaultRule;
                         }
                     }
                     if (rule != null)
@@ -80,11 +80,11 @@ namespace CydeDex.DAL
                             // Points are given per whole ReachMoney reached, with the fraction
                             // dropped before multiplying. For example, a total of 25 with
                             // ReachMoney 10 and PointsGive 3 gives (int)2.5 = 2, so 6 points.
-                            point2 = (int)(price / rule.ReachMoney) * rule.PointsGive;
+                            linePoint = (int)(price / rule.ReachMoney) * rule.PointsGive;
                             // An upper limit of 0 or less means no cap, as for guests.
-                            if (rule.PointsGiveUpperLimit > 0 && point2 > rule.PointsGiveUpperLimit)
+                            if (rule.PointsGiveUpperLimit > 0 && linePoint > rule.PointsGiveUpperLimit)
                             {
-                                point2 = rule.PointsGiveUpperLimit;
+                                linePoint = rule.PointsGiveUpperLimit;
                             }
                         }
                     }
@@ -99,7 +99,7 @@ namespace CydeDex.DAL
                         CategoryName = product.GetValueExt("CategoryName", "", true, "", ""),
                         RootCateId = product.GetValueExt("RootCateId", 0),
                         ProPrice = product.GetValueExt("ProPrice1", 0m),
-                        ProPoints = point2,
+                        ProPoints = linePoint,
                         Status = 2,
                         ProCount = product.GetValueExt("ProCount", 0),
                         ProId = product.GetValueExt("ProId", 0),
@@ -108,10 +108,10 @@ namespace CydeDex.DAL
                     };
                    
                     DALFactory<MemberConsumeDetail>.Instance.Insert(model, null);
-                    point += point2;
+                    point += linePoint;
                     // Lines in this branch get a Point property. Lines in the no-rule branch below
                     // get none at all, rather than a Point of 0.
-                    product.SetProperty<int>("Point", point2);
+                    product.SetProperty("Point", linePoint);
                     newdt.Add(product);
                 }
             
@@ -164,35 +164,35 @@ namespace CydeDex.DAL
                 foreach (JObject product in details)
                 {
                     MemberPointRuleInfo rule = null;
-                    int point2 = 0;
+                    int linePoint = 0;
 
-                    int delCateId = product.GetValueExt("RootCateId", 0);
-                    MemberPointRuleInfo info2 = list.Find(ti => ti.CateId == delCateId);
-                    if (info2 != null)
+                    int rootCateId = product.GetValueExt("RootCateId", 0);
+                    MemberPointRuleInfo cateRule = list.Find(ti => ti.CateId == rootCateId);
+                    if (cateRule != null)
                     {
-                        rule = info2;
+                        rule = cateRule;
                     }
                     else
                     {
-                        MemberPointRuleInfo info3 = list.FirstOrDefault(ti => ti.CateId == 0);
-                        if (info3 != null)
+                        MemberPointRuleInfo defaultRule = list.FirstOrDefault(ti => ti.CateId == 0);
+                        if (defaultRule != null)
                         {
-                            rule = info3;
+                            rule = defaultRule;
                         }
                     }
                     if (rule != null)
                     {
-                        decimal num = product.GetValueExt("ProPrice1", 0m) * product.GetValueExt("ProCount", 0);
-                        if (num >= rule.ReachMoney)
+                        decimal price = product.GetValueExt("ProPrice1", 0m) * product.GetValueExt("ProCount", 0);
+                        if (price >= rule.ReachMoney)
                         {
                             // For example, a total of 95 with ReachMoney 10 and PointsGive 2 gives
                             // 9 × 2 = 18 points.
-                            point2 = (int)(num / rule.ReachMoney) * rule.PointsGive;
+                            linePoint = (int)(price / rule.ReachMoney) * rule.PointsGive;
                             // An upper limit of 0 or less means no cap. For example, with a limit
                             // of 5, the 18 points above become 5.
-                            if (rule.PointsGiveUpperLimit > 0 && point2 > rule.PointsGiveUpperLimit)
+                            if (rule.PointsGiveUpperLimit > 0 && linePoint > rule.PointsGiveUpperLimit)
                             {
-                                point2 = rule.PointsGiveUpperLimit;
+                                linePoint = rule.PointsGiveUpperLimit;
                             }
                         }
                     }
@@ -207,7 +207,7 @@ namespace CydeDex.DAL
                         CategoryName = product.GetValueExt("CategoryName", "", true, "", ""),
                         RootCateId = product.GetValueExt("RootCateId", 0),
                         ProPrice = product.GetValueExt("ProPrice1", 0m),
-                        ProPoints = point2,
+                        ProPoints = linePoint,
                         Status = 2,
                         ProCount = product.GetValueExt("ProCount", 0),
                         ProId = product.GetValueExt("ProId", 0),
@@ -218,9 +218,9 @@ namespace CydeDex.DAL
                     // Each line is inserted on its own with no shared transaction. A failure
                     // partway through leaves the earlier lines already saved.
                     DALFactory<MemberConsumeDetail>.Instance.Insert(model, null);
-                    point += point2;
+                    point += linePoint;
                    
-                    product.SetProperty<int>("Point", point2);
+                    product.SetProperty("Point", linePoint);
                     newdt.Add(product);
                 }
             }
