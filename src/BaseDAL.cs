@@ -57,7 +57,7 @@ namespace CydeDex.DAL
             if (para.Count == 0)
                 return result;
 
-            string[] propertyNames = para.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = para.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = para.Properties().Select(item => item.Value.ToString()).ToArray();
             List<string> paratemers = new List<string>();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length];
@@ -90,7 +90,7 @@ namespace CydeDex.DAL
             if (para.Count == 0)
                 return result;
 
-            string[] propertyNames = para.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = para.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = para.Properties().Select(item => item.Value.ToString()).ToArray();
             List<string> paratemers = new List<string>();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length];
@@ -232,7 +232,7 @@ namespace CydeDex.DAL
             if (id == "")
                 throw new MyException("缺少主键参数");
 
-            string[] propertyNames = para.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = para.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = para.Properties().Select(item => item.Value.ToString()).ToArray();
             List<string> paratemers = new List<string>();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length];
@@ -268,7 +268,7 @@ namespace CydeDex.DAL
             if (para.Count < 1)
                 return result;
 
-            string[] propertyNames = para.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = para.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = para.Properties().Select(item => item.Value.ToString()).ToArray();
             List<string> paratemers = new List<string>();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length];
@@ -295,7 +295,7 @@ namespace CydeDex.DAL
             if (para.Count < 1)
                 return result;
 
-            string[] propertyNames = para.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = para.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = para.Properties().Select(item => item.Value.ToString()).ToArray();
             List<string> paratemers = new List<string>();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length];
@@ -749,7 +749,6 @@ namespace CydeDex.DAL
             };
 
 
-            JObject result = new JObject();
             DataTable resultSet = SqlHelper.ExecuteDataset(_sqlCon, CommandType.StoredProcedure, sql, paras).Tables[0];
             List<T> listData = new List<T>();
             if (resultSet.Rows.Count > 0)
@@ -824,7 +823,7 @@ namespace CydeDex.DAL
         {
             bool result = false;
 
-            string[] propertyNames = jsonPara.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = jsonPara.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = jsonPara.Properties().Select(item => item.Value.ToString()).ToArray();            
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length + 1];
             int i;
@@ -895,7 +894,7 @@ namespace CydeDex.DAL
         public DataSet ExecuteDataset(JObject jsonPara, string spName)
         {
             DataSet ds = null;
-            string[] propertyNames = jsonPara.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = jsonPara.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = jsonPara.Properties().Select(item => item.Value.ToString()).ToArray(); 
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length + 1];
 
@@ -948,7 +947,7 @@ namespace CydeDex.DAL
         public DataSet ExecuteDataset(JObject jsonPara, string spName, out string errormsg)
         {
             DataSet ds = null;
-            string[] propertyNames = jsonPara.Properties().Select(item => item.Name.ToString()).ToArray();
+            string[] propertyNames = jsonPara.Properties().Select(item => item.Name).ToArray();
             string[] propertyValues = jsonPara.Properties().Select(item => item.Value.ToString()).ToArray();
             SqlParameter[] objParameters = new SqlParameter[propertyNames.Length + 1];
 

@@ -186,7 +186,7 @@ namespace CydeDex.DAL
                 var msg = parms[parms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 if (dsList != null && dsList.Tables.Count > 0)
                 {
@@ -255,7 +255,7 @@ namespace CydeDex.DAL
                 var msg = parms[parms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 if (ds != null && ds.Tables.Count > 0)
                 {
@@ -1051,7 +1051,7 @@ namespace CydeDex.DAL
                 var msg = parms[parms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 // The code counts as valid only when the procedure returns at least one row in its
                 // first table. No rows, or no table, gives false.
@@ -1111,7 +1111,7 @@ namespace CydeDex.DAL
                 var msg = parms[parms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 // The totals are returned as strings. A DBNull output turns into an empty string
                 // rather than "0".

@@ -64,12 +64,12 @@ namespace CydeDex.DAL
                             bool reached = false;
                             if (info.AutoCondition == 1 && totalMoney >= info.AutoValue)
                             {
-                                tagsNew += info.Name.ToString() + ",";
+                                tagsNew += info.Name + ",";
                                 reached = true;
                             }
                             else if (info.AutoCondition == 2 && totalCount >= info.AutoValue)
                             {
-                                tagsNew += info.Name.ToString() + ",";
+                                tagsNew += info.Name + ",";
                                 reached = true;
                             }
                             // A reached tag is inserted only when the member does not have it yet.

@@ -66,7 +66,7 @@ namespace CydeDex.DAL
                 string msg = arr[arr.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace CydeDex.DAL
                 string msg = arr[arr.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 // Here arr.Length is 8, so arr.Length - 6 is index 2, which is @MemberCount;
                 // adding or removing a parameter shifts every one of these indexes.

@@ -66,7 +66,7 @@ namespace CydeDex.DAL
                 var msg = pms[pms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 else
                 {
@@ -194,7 +194,7 @@ namespace CydeDex.DAL
                 var msg = pms[pms.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 else
                 {
@@ -293,14 +293,12 @@ namespace CydeDex.DAL
         }
         public JObject AddMpNews(string access_token,string data)
         {
-            JObject result = new JObject();
             string appendUrl = string.Format("https://api.weixin.qq.com/cgi-bin/material/add_news?access_token={0}", access_token);
             JObject reData = WebApiHelper.Post(appendUrl, data);
             return reData;
         }
         public JObject AddMpCard(string access_token, string data)
         {
-            JObject result = new JObject();
             string appendUrl = string.Format("https://api.weixin.qq.com/card/mpnews/gethtml?access_token={0}", access_token);
             JObject reData = WebApiHelper.Post(appendUrl, data);
             return reData;

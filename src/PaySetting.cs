@@ -30,7 +30,7 @@ namespace CydeDex.DAL
                 // is read.
                 if (!string.IsNullOrEmpty(message))
                 {
-                    throw new MyException(message.ToString());
+                    throw new MyException(message);
                 }
                 // With no table or no rows the caller gets an empty JObject, not null.
                 if (ds.Tables.Count > 0 )

@@ -558,7 +558,7 @@ namespace CydeDex.DAL
                     string result = parameters[parameters.Length - 1].Value.ToString();
                     if (!String.IsNullOrEmpty(result))
                     {
-                        throw new MyException(result.ToString());
+                        throw new MyException(result);
                     }
                     if (ds.Tables.Count > 0)
                     {
@@ -749,7 +749,7 @@ namespace CydeDex.DAL
                     string result = parameters[parameters.Length - 1].Value.ToString();
                     if (!String.IsNullOrEmpty(result))
                     {
-                        throw new MyException(result.ToString());
+                        throw new MyException(result);
                     }
                     if (ds.Tables.Count > 0)
                     {

@@ -129,7 +129,7 @@ namespace CydeDex.DAL
                 string msg = paras[paras.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 if (ds.Tables.Count > 0)
                 {
@@ -185,7 +185,7 @@ namespace CydeDex.DAL
                 string msg = paras[paras.Length - 1].Value.ToString();
                 if (!string.IsNullOrEmpty(msg))
                 {
-                    throw new MyException(msg.ToString());
+                    throw new MyException(msg);
                 }
                 if (ds.Tables.Count > 0)
                 {
