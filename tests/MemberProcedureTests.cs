@@ -10,7 +10,7 @@ using Xunit;
 namespace CydeDex.Tests
 {
     /// <summary>
-    /// The member procedures (issue 5) through Member's and MemberTag's own methods.
+    /// The member procedures through Member's and MemberTag's own methods.
     /// </summary>
     public class MemberProcedureTests
     {
