@@ -122,11 +122,6 @@ namespace CydeDex.DAL
             int sortType = jsonPara.GetValueExt<int>("SortType", 0);
             int pageIndex = jsonPara.GetValueExt<int>("PageIndex", 1);
             int pageSize = jsonPara.GetValueExt<int>("PageSize", 15);
-            PageInfo pageInfo = new PageInfo
-            {
-                PageIndex = pageIndex,
-                PageSize = pageSize
-            };
             //sql注入转换
             if (keys.IndexOf("'") > -1)
             {
@@ -230,14 +225,8 @@ namespace CydeDex.DAL
             JObject baseInfo = new JObject();
             JObject consumeTotalInfo = new JObject();
             JObject lastDealInfo = new JObject();
-            JObject perCustomerTransaction = new JObject();
             //喜好品牌
             JArray favorInfo = new JArray();
-            //标签
-            JArray tags = new JArray();
-            JArray art = new JArray();
-            JArray art2 = new JArray();
-            JArray art3 = new JArray();
             JObject resultObj = new JObject();
             SqlParameter[] parms = {
                        new SqlParameter("@Id",id),
@@ -1310,7 +1299,7 @@ namespace CydeDex.DAL
                 {
                     // Conversion rate is members divided by followers, kept to four places. For
                     // example, 30 members and 120 followers give 0.2500.
-                    memberConverRate = Math.Round(((decimal)memberCount * 1.0m / (decimal)fansCount * 1.0m), 4);
+                    memberConverRate = Math.Round((memberCount * 1.0m / fansCount * 1.0m), 4);
                 }
 
                 decimal memberChurnRate = new decimal();
@@ -1319,14 +1308,14 @@ namespace CydeDex.DAL
                     // Churn rate is lost members over current plus lost members. For example, 5
                     // lost against 95 current gives 0.0500. The lost > 0 guard keeps the
                     // denominator at 1 or more for non-negative counts.
-                    memberChurnRate = Math.Round(((decimal)lostMemberCount * 1.0m / (decimal)(memberCount + lostMemberCount) * 1.0m), 4);
+                    memberChurnRate = Math.Round((lostMemberCount * 1.0m / (memberCount + lostMemberCount) * 1.0m), 4);
                 }
 
                 decimal fansChurnRate = new decimal();
                 if (lostFansCount > 0)
                 {
                     // The fans churn rate uses the same formula with the follower counts.
-                    fansChurnRate = Math.Round(((decimal)lostFansCount * 1.0m / (decimal)(fansCount + lostFansCount) * 1.0m), 4);
+                    fansChurnRate = Math.Round((lostFansCount * 1.0m / (fansCount + lostFansCount) * 1.0m), 4);
                 }
                 var resultInfo = new JObject
                 {
