@@ -250,7 +250,7 @@ namespace CydeDex.DAL
                                         { "OrderCount",orderCount},
                                         { "OrderEvaluationCount",dr["OrderEvaluationCount"].ToString()},
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
-                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
+                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
                                         { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
@@ -260,7 +260,7 @@ namespace CydeDex.DAL
                                 // The overall average per order is total amount over total orders,
                                 // not a mean of the per-row averages. For example, rows of 100/1
                                 // and 300/3 give 400/4 = 100.00.
-                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / (decimal)orderCountAll);
+                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / orderCountAll);
                                 jsonTotal = new JObject()
                                 {
                                     { "TotalMembers",totalMembers},
@@ -270,7 +270,7 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
                                     { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
@@ -421,14 +421,14 @@ namespace CydeDex.DAL
                                         { "OrderCount",orderCount},
                                         { "OrderEvaluationCount",dr["OrderEvaluationCount"].ToString()},
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
-                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
+                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
                                         { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
                                 }
-                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / (decimal)orderCountAll);
+                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / orderCountAll);
                                 jsonTotal = new JObject()
                                 {
                                     { "TotalMembers",totalMembers},
@@ -438,7 +438,7 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
                                     { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
@@ -653,14 +653,14 @@ namespace CydeDex.DAL
                                         { "OrderCount",orderCount},
                                         { "OrderEvaluationCount",dr["OrderEvaluationCount"].ToString()},
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
-                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
+                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
                                         { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
                                 }
-                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / (decimal)orderCountAll);
+                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / orderCountAll);
                                 jsonTotal = new JObject()
                                 {
                                     { "TotalMembers",totalMembers},
@@ -670,7 +670,7 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
                                     { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
@@ -842,14 +842,14 @@ namespace CydeDex.DAL
                                         { "OrderCount",orderCount},
                                         { "OrderEvaluationCount",dr["OrderEvaluationCount"].ToString()},
                                         { "OrderEvaluationAvgScore",dr["OrderEvaluationAvgScore"].ToString()},
-                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/(decimal)orderCount).ToString("0.00"))},
+                                        { "MoneyPerPeople",(orderCount==0?"0":(orderMoney/orderCount).ToString("0.00"))},
                                         { "MoneyPerDay",(orderMoney/dayNum).ToString("0.00")},
                                         { "MembersPerDay",((decimal)mbcount/dayNum).ToString("0.00")},
                                         { "ShopName",dr["ShopName"].ToString()}
                                         });
                                     i++;
                                 }
-                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / (decimal)orderCountAll);
+                                decimal moneyPerPeopleAll = (orderCountAll == 0 ? 0m : orderMoneyAll / orderCountAll);
                                 jsonTotal = new JObject()
                                 {
                                     { "TotalMembers",totalMembers},
@@ -859,7 +859,7 @@ namespace CydeDex.DAL
                                     { "OrderMoney",orderMoneyAll.ToString("0.00")},
                                     { "OrderCount",orderCountAll},
                                     { "OrderEvaluationCount",evaluationCountAll},
-                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/(decimal)evaluationCountAll).ToString("0.00")},
+                                    { "OrderEvaluationAvgScore",(evaluationCountAll == 0 ? 0m : evaluationScoreAll/evaluationCountAll).ToString("0.00")},
                                     { "MoneyPerPeople",moneyPerPeopleAll.ToString("0.00")},
                                     { "MoneyPerDay",(orderMoneyAll/dayNum).ToString("0.00")},
                                     { "MembersPerDay",((decimal)members/dayNum).ToString("0.00")}
